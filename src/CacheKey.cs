@@ -1,0 +1,10 @@
+using System;
+
+namespace CMS.Util
+{
+    class CacheKey
+    {
+
+        public static readonly String StructureALL = "Cms:Util:Structure:All";
+    }
+}

@@ -1,0 +1,8 @@
+using System.IO.Compression;
+
+namespace CMS.Util.Helper
+{
+    class GZipHelper
+    {
+    }
+}

@@ -1,0 +1,5 @@
+namespace CMS.Util.Helper
+{
+    public delegate T CreateDefault<T>();
+
+}
