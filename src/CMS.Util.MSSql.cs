@@ -12,7 +12,6 @@ using System.Configuration;
 using System.Collections;
 using System.Collections.Specialized;
 using CMS.Core.DAL;
-using CMS.Core.DAL.MSSql;
 using System.IO.Compression;
 using System.Threading;
 using System.Drawing.Imaging;

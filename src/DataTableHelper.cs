@@ -5,6 +5,11 @@ namespace CMS.Util
 {
     public class DataTableHelper
     {
+        public const string CONST_ID = "Id";
+        public const string CONST_PARENT_ID = "ParentId";
+        public const string CONST_TEXT = "Text";
+        public const string CONST_VALUE = "Value";
+
         public static DataTable Convert(CMSMenuCollection coll)
         {
             DataTable dt = new DataTable("CMS_Menu");

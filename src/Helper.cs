@@ -12,7 +12,6 @@ using System.Web.UI.HtmlControls;
 
 using System.Xml.Xsl;
 
-using CMS.Core.Db.MSSql;
 
 
 namespace CMS.Util

@@ -400,7 +400,7 @@ namespace CMS.Util
                     l.Target = s.LinkTarget;
                 }
 
-                if (CMS.Configuration.Settings.UrlRewriting)
+                if (Configuration.Settings.UrlRewriting)
                 {
                     if (s.ExternalURL == "")
                     {

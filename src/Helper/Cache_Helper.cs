@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 
 
 using CMS.Core.Db;
-using CMS.Core.Db.MSSql;
 
 namespace CMS.Util.Helper
 {
@@ -47,7 +46,7 @@ namespace CMS.Util.Helper
         }
     }
 
-    class CacheHelper
+    public class CacheHelper
     {
         public delegate T CreateDefault<T>();
         /// <summary>

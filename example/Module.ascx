@@ -1,0 +1,6 @@
+<%@ Control Language="C#" Inherits="CMS.Util.CMSModule" %>
+<ul>
+<% foreach (string key in ModuleParameters) { %>
+    <li><%= key %>: <%= Server.HtmlEncode(ModuleParameters[key]) %></li>
+<% } %>
+</ul>
