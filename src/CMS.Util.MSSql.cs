@@ -106,11 +106,11 @@ namespace CMS.Util {
 		}
 
 		public static bool IsImageType(FileInfo fi) {
-			return imageExtensions.Length == 0 || !ArrayContains(imageExtensions, fi.Extension, CaseInsensitiveComparer.DefaultInvariant);
+			return imageExtensions.Length == 0 || ArrayContains(imageExtensions, fi.Extension.TrimStart('.'), CaseInsensitiveComparer.DefaultInvariant);
 		}
 
 		public static bool IsFileType(FileInfo fi) {
-			return fileExtensions.Length == 0 || !ArrayContains(fileExtensions, fi.Extension, CaseInsensitiveComparer.DefaultInvariant);
+			return fileExtensions.Length == 0 || ArrayContains(fileExtensions, fi.Extension.TrimStart('.'), CaseInsensitiveComparer.DefaultInvariant);
 		}
 
 		public static bool IsAllowedType(FileInfo fi) {
@@ -745,7 +745,7 @@ namespace CMS.Util {
 			string tempXmlFile = wcCMS["CMS:TitlesXMLFile"];
 
 			_TitlesXMLDocument = tempXmlFile;
-			_WebTitlesFile =  wcCMS[""];
+			_WebTitlesFile =  wcCMS["CMS:WebTitlesFile"];
 
 			// modules
 			if ( AccessType ) {

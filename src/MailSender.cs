@@ -39,7 +39,7 @@ namespace CMS.Util
         }
 
         /// <summary>
-        /// mailto is never read; the message goes to the configured recipient just as in Send.
+        /// Sends to mailto, from the configured recipient address, the sender that Send uses.
         /// </summary>
         public static void SendTo(string subject, string pitanje, string mailto)
         {
@@ -51,7 +51,7 @@ namespace CMS.Util
             catch { }
             try
             {
-                Send(Recepient, subject, pitanje);
+                SendTo(Recepient, mailto, subject, pitanje);
             }
             catch { }
         }
