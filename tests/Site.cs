@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Security.Principal;
@@ -41,10 +40,9 @@ namespace CMS.Util.Tests
             string config = Path.Combine(dir, "web.config");
             File.WriteAllText(config, File.ReadAllText(config).Replace("\"App_Data/mail\"", "\"" + Path.Combine(dir, "App_Data", "mail") + "\""));
             File.WriteAllText(Path.Combine(dir, "Test.aspx"), "<%@ Page Language=\"C#\" Inherits=\"CMS.Util.Tests.TestPage\" %>");
-            string data = Path.Combine(dir, "App_Data");
-            System.Diagnostics.Process sqlite = System.Diagnostics.Process.Start(new ProcessStartInfo("sqlite3", "-init /dev/null -cmd \".read schema.sql\" -cmd \".read seed.sql\" cms.db \".quit\"") { WorkingDirectory = data, UseShellExecute = false });
-            sqlite.WaitForExit();
-            Assert.Equal(0, sqlite.ExitCode);
+            Site.dir = dir;
+            Sql(".read schema.sql");
+            Sql(".read seed.sql");
             return dir;
         }
 
@@ -62,6 +60,14 @@ namespace CMS.Util.Tests
             if (result[1] != null)
                 throw new Xunit.Sdk.XunitException(result[1]);
             return result[0];
+        }
+
+        /// <summary>Runs SQL on the site's database.</summary>
+        public static void Sql(string sql)
+        {
+            System.Diagnostics.Process sqlite = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("sqlite3", "-init /dev/null cms.db \"" + sql + "\"") { WorkingDirectory = Path.Combine(Dir, "App_Data"), UseShellExecute = false });
+            sqlite.WaitForExit();
+            Assert.Equal(0, sqlite.ExitCode);
         }
 
         public static void LogIn(string userId)

@@ -1,0 +1,76 @@
+using System.Collections.Specialized;
+using System.Configuration;
+using System.IO;
+using System.Threading;
+using System.Web;
+using Xunit;
+
+namespace CMS.Util.Tests
+{
+    /// <summary>Jobs 7 and 8: translations, settings and configuration.</summary>
+    public class ConfigurationTests
+    {
+        [Fact]
+        public void Translations()
+        {
+            Site.Run(p =>
+            {
+                Assert.Equal("Site structure", Titles.getTitle("CMS:Structure"));
+                Assert.Equal("Welcome to the example site", TitlesWeb.getTitle("Welcome"));
+                Assert.IsType<NameValueCollection>(HttpContext.Current.Cache["CMS:Titles"]);
+                string file = p.Server.MapPath("~/App_Data/web-titles.xml");
+                string titles = File.ReadAllText(file);
+                File.WriteAllText(file, titles.Replace("Welcome to the example site", "Welcome back"));
+                try
+                {
+                    for (int i = 0; i < 50 && TitlesWeb.getTitle("Welcome") != "Welcome back"; i++)
+                        Thread.Sleep(100);
+                    Assert.Equal("Welcome back", TitlesWeb.getTitle("Welcome"));
+                }
+                finally
+                {
+                    File.WriteAllText(file, titles);
+                }
+            });
+        }
+
+        [Fact]
+        public void MissingTitlesFallBackToTheirKey()
+        {
+            Site.Run(p =>
+            {
+                Assert.Equal("Missing", Titles.getTitle("CMS:Missing"));
+                Assert.Equal("Missing", Titles.getTitle("CMS:Missing", false));
+                Assert.Equal("Nowhere", TitlesWeb.getTitle("CMS:Nowhere"));
+            });
+        }
+
+        [Fact]
+        public void SettingsAndConfiguration()
+        {
+            Site.Run(p =>
+            {
+                Assert.Equal("~/App_Data/web-titles.xml", Configuration.WebTitlesFile);
+                Assert.True(Configuration.MSSqlType);
+                Assert.False(Configuration.AccessType);
+                Assert.Equal("~/exceptions.log", Configuration.EXCEPTION_LOG);
+                Assert.Equal(new[] { "", "", "", "", "" }, new[] { Configuration.ConnNews, Configuration.ConnGallery, Configuration.ConnEvents, Configuration.ConnProduct, Configuration.GalleryModuleBasePath });
+                Configuration.runtimeResolve("/");
+                Assert.Equal("/App_Data/cms-titles.xml", Configuration.TitlesXMLDocument);
+                Assert.Equal("Example site", Configuration.Settings.WebsiteName);
+                Assert.Equal("Main", Configuration.Settings.StartingCMSStructure);
+                Assert.Equal(1, Configuration.Settings.LanguageId);
+                Assert.False(Configuration.Settings.UrlRewriting);
+                Assert.Equal("/upload/", WebsiteSettings.Settings.UploadedImagePath);
+                Assert.Equal("/img/a.gif", Configuration.resolveUrl("~/img/a.gif"));
+                Assert.Equal("/img/a.gif", Configuration.resolveUrl("~/img/a.gif", HttpContext.Current));
+                Assert.Equal("a.gif", Configuration.resolveUrl("a.gif"));
+                Assert.StartsWith("http://127.0.0.1/", Configuration.resolveUrlAdvanced("img/a.gif"));
+                Assert.EndsWith("/img/a.gif", Configuration.resolveUrlAdvanced("img/a.gif"));
+                Assert.Equal("sqlclient", new WebConfig("CMS/DAL")["clientType"]);
+                Assert.Equal("~/App_Data/websites.xml", new WebConfig("CMS/Postavke").Value("SettingsXMLDocument"));
+                Assert.Throws<ConfigurationErrorsException>(() => new WebConfig("CMS/Missing"));
+            });
+        }
+    }
+}
