@@ -376,11 +376,7 @@ namespace CMS.Util {
 
 	public class WebConfig {
 
-		/// <summary>
-		/// This is static, so the most recently constructed WebConfig decides what every instance
-		/// returns.
-		/// </summary>
-		private static NameValueCollection nvc;
+		private NameValueCollection nvc;
 
 		public WebConfig(string which) {
 
@@ -719,11 +715,6 @@ namespace CMS.Util {
 
 		#region INIT
 
-		/// <summary>
-		/// Every value Init needs is read from one WebConfig before the next is constructed.
-		/// WebConfig keeps its section in a static field, and each new instance replaces it for all
-		/// earlier ones.
-		/// </summary>
 		private static void Init() {
 
 			// client type

@@ -236,8 +236,8 @@ namespace CMS.Util
         {
             try
             {
-                Width = Prepare.ForDb_int(text.Split(SPLITTER)[0]);
-                Height = Prepare.ForDb_int(text.Split(SPLITTER)[1]);
+                Width = int.Parse(text.Split(SPLITTER)[0]);
+                Height = int.Parse(text.Split(SPLITTER)[1]);
             }
             catch { }
         }

@@ -52,9 +52,7 @@ namespace CMS.Util
             CMS.Structure s = All.Find(CMS.StructureColumns.Id, id);
             if (s != null)
             {
-                // s is tested after s.ParentId is read, so a missing ancestor throws
-                // NullReferenceException rather than ending the loop.
-                while (s.ParentId != 0 && s != null)
+                while (s != null && s.ParentId != 0)
                 {
                     s = All.Find(CMS.StructureColumns.Id, s.ParentId);
                 }

@@ -39,6 +39,7 @@ namespace CMS.Util
                 Logger.Log("CMS_CONFIGURATION_ERROR", "Translation datoteka nije definirana. (Titles/Titles.cs)");
                 return key.Replace("CMS:", "");
             }
+            titlesFilePath = FileHelper.PhysicalFile(titlesFilePath);
             //postoji li prevoditelj za korisnika?
             if (byCurrentUser)
             {
@@ -68,7 +69,7 @@ namespace CMS.Util
                 //dohvacanje prijevoda
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
-                doc.Load(FileHelper.PhysicalFile(titlesFilePath));
+                doc.Load(titlesFilePath);
 
                 //svi prijevodi
                 XmlNodeList titles = doc.SelectNodes("titles//item");
@@ -84,7 +85,7 @@ namespace CMS.Util
                     catch { }
                 }
 
-                HttpContext.Current.Cache.Insert(cacheKey, titlesArray, new CacheDependency(FileHelper.PhysicalFile(titlesFilePath)));
+                HttpContext.Current.Cache.Insert(cacheKey, titlesArray, new CacheDependency(titlesFilePath));
                 try
                 {
                     string title = titlesArray[key];

@@ -31,6 +31,19 @@ namespace CMS.Util.Tests
                 {
                     File.WriteAllText(file, titles);
                 }
+
+                string userFile = p.Server.MapPath("~/App_Data/user-titles.xml");
+                File.WriteAllText(userFile, "<titles><item key=\"CMS:Pages\" value=\"Stranice\" /></titles>");
+                Site.Sql("UPDATE [User] SET CMSTranslations = '" + userFile + "' WHERE Id = 2");
+                try
+                {
+                    Site.LogIn("2");
+                    Assert.Equal("Stranice", Titles.getTitle("CMS:Pages"));
+                }
+                finally
+                {
+                    Site.Sql("UPDATE [User] SET CMSTranslations = '' WHERE Id = 2");
+                }
             });
         }
 
@@ -67,8 +80,10 @@ namespace CMS.Util.Tests
                 Assert.Equal("a.gif", Configuration.resolveUrl("a.gif"));
                 Assert.StartsWith("http://127.0.0.1/", Configuration.resolveUrlAdvanced("img/a.gif"));
                 Assert.EndsWith("/img/a.gif", Configuration.resolveUrlAdvanced("img/a.gif"));
-                Assert.Equal("sqlclient", new WebConfig("CMS/DAL")["clientType"]);
-                Assert.Equal("~/App_Data/websites.xml", new WebConfig("CMS/Postavke").Value("SettingsXMLDocument"));
+                WebConfig dal = new WebConfig("CMS/DAL");
+                WebConfig cms = new WebConfig("CMS/Postavke");
+                Assert.Equal("sqlclient", dal["clientType"]);
+                Assert.Equal("~/App_Data/websites.xml", cms.Value("SettingsXMLDocument"));
                 Assert.Throws<ConfigurationErrorsException>(() => new WebConfig("CMS/Missing"));
             });
         }

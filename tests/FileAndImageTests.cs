@@ -97,6 +97,8 @@ namespace CMS.Util.Tests
             Assert.True(new FileInfo(Path.Combine(dir, "low.jpg")).Length < new FileInfo(Path.Combine(dir, "high.jpg")).Length);
             Assert.Equal("640x480", new ImageDimensions("640x480").Text);
             Assert.Equal("10x20", new ImageDimensions(null, 10, 20).Text);
+            Assert.Equal("50x40", new ImageDimensions("wide", 50, 40).Text);
+            Assert.Equal("90x40", new ImageDimensions("90x", 50, 40).Text);
 
             Site.Run(p =>
             {

@@ -44,6 +44,17 @@ namespace CMS.Util.Tests
                 Assert.Equal(new[] { 1 }, Ids(StructureHelper.getAll(true, true, true)));
                 Assert.Equal(new[] { 2, 4, 6, 7 }, Ids(StructureHelper.getAll4CurrentWebsite(true, true, true)));
                 SearchHelper.RebuildPagesIndex();
+                Site.Sql("INSERT INTO [Structure] (Id, ParentId, Name) VALUES (9, 99, 'Orphan')");
+                StructureHelper.reloadStructure();
+                try
+                {
+                    Assert.Null(StructureHelper.getRoot(9));
+                }
+                finally
+                {
+                    Site.Sql("DELETE FROM [Structure] WHERE Id = 9");
+                    StructureHelper.reloadStructure();
+                }
             });
         }
 
