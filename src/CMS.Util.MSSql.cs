@@ -330,13 +330,14 @@ namespace CMS.Util {
 					cmsModule.ModuleParameters = ret;
 
 			} catch (Exception ex) {
-				// A load failure renders a red box with the path, the parameters and the full
-				// exception text in place of the module.
+				// A load failure renders a red box with the path, the parameters and the exception
+				// type in place of the module; the full exception goes to the exceptions log.
+				Logger.PublishException(ex);
 				Literal lits = new Literal();
 				lits.Text = String.Format(@"<div style=""overflow:hidden;font-family:Arial;font-size:10px;color:red;border:1px solid red;padding:5px; margin:0;""><b>ERROR IN MODULE</b>:<br/>Value: {0}<br/>Params: {1}<br/>Exception: {2}</div>",
-					module_path,
-					parameters,
-					ex.ToString()
+					HttpUtility.HtmlEncode(module_path),
+					HttpUtility.HtmlEncode(parameters),
+					ex.GetType().FullName
 				);
 				Controls.Add(lits);
 			}
@@ -800,7 +801,7 @@ namespace CMS.Util {
 			// The port is written only when it is not the default for the scheme.
 			string port = url.IsDefaultPort ? string.Empty : string.Format(":{0}", currentRequest.Url.Port);
 			
-			return string.Format("{0}://{1}{2}{3}/", url.Scheme, url.Host, port, currentRequest.ApplicationPath) + tildaPath;
+			return string.Format("{0}://{1}{2}{3}/", url.Scheme, url.Host, port, currentRequest.ApplicationPath.TrimEnd('/')) + tildaPath.TrimStart('~', '/');
 		}
 
 	}
@@ -847,13 +848,14 @@ namespace CMS.Util {
 			uint cutBitmap = FreeImageAPI.FreeImage.Copy(oBitmap, 0, 0, correctSrcWidth, correctSrcHeight);
 
 			// resize
-			cutBitmap = FreeImageAPI.FreeImage.Rescale(cutBitmap, Width, Height, FreeImageAPI.FI_FILTER.FILTER_CATMULLROM);
+			uint nBitmap = FreeImageAPI.FreeImage.Rescale(cutBitmap, Width, Height, FreeImageAPI.FI_FILTER.FILTER_CATMULLROM);
 
 			// save and unload
-			FreeImageAPI.FreeImage.Save(FreeImageAPI.FIF.FIF_JPEG, cutBitmap, Filename, 75);
+			FreeImageAPI.FreeImage.Save(FreeImageAPI.FIF.FIF_JPEG, nBitmap, Filename, 75);
 
 			FreeImageAPI.FreeImage.Unload(oBitmap);
 			FreeImageAPI.FreeImage.Unload(cutBitmap);
+			FreeImageAPI.FreeImage.Unload(nBitmap);
 
 			return true;
 		}
@@ -1008,8 +1010,8 @@ namespace CMS.Util {
 		}
 
 		/// <summary>
-		/// The per-user cache key is worked out once per session. Later calls read it back from the
-		/// session entry named "CACHE_KEY".
+		/// The per-user cache key is worked out once per session, and again when its titles have left
+		/// the cache. Later calls read it back from the session entry named "WEB_CACHE_KEY".
 		/// </summary>
 		public static string getTitle(string key, bool byCurrentUser) {
 
@@ -1020,14 +1022,14 @@ namespace CMS.Util {
 			if (byCurrentUser) {
 
 				// check cache session!
-				if (HttpContext.Current.Session["CACHE_KEY"] == null) {
+				if (HttpContext.Current.Session["WEB_CACHE_KEY"] == null || HttpContext.Current.Cache[(string)HttpContext.Current.Session["WEB_CACHE_KEY"]] == null) {
 					string tempFileName = CMS.Util.UsersHelper.getCurrentUserTranslationFile();
 					
 					if ( tempFileName != "" ) {
 						
 						// resolv file
 						if (tempFileName.StartsWith("~"))
-							tempFileName = (HttpContext.Current.Request.ApplicationPath + tempFileName.Substring(1)).Replace("//", "/");
+							tempFileName = HttpContext.Current.Server.MapPath(tempFileName);
 
 						if (System.IO.File.Exists(tempFileName)) {
 							titleFile = tempFileName;
@@ -1037,11 +1039,11 @@ namespace CMS.Util {
 						}
 
 						// save cache session
-						HttpContext.Current.Session["CACHE_KEY"] = CACHE_KEY;
+						HttpContext.Current.Session["WEB_CACHE_KEY"] = CACHE_KEY;
 					}
 				} else {
 					// get cache key from session
-					CACHE_KEY = HttpContext.Current.Session["CACHE_KEY"] as String;
+					CACHE_KEY = HttpContext.Current.Session["WEB_CACHE_KEY"] as String;
 				}
 			}
 			

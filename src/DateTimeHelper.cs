@@ -14,9 +14,9 @@ namespace CMS.Util
 
         public static  string sqlDateTimeFormat(DateTime dt)
         {
-            // Month first and no zero padding, e.g. 3/7/2024 9:5:3.42. Milliseconds are unpadded
-            // too, so .42 means 42 ms.
-            return dt.Month + "/" + dt.Day + "/" + dt.Year + " " + dt.Hour + ":" + dt.Minute + ":" + dt.Second + "." + dt.Millisecond;
+            // Month first and no zero padding, e.g. 3/7/2024 9:5:3.042. Milliseconds always take
+            // three digits, so .042 means 42 ms.
+            return dt.Month + "/" + dt.Day + "/" + dt.Year + " " + dt.Hour + ":" + dt.Minute + ":" + dt.Second + "." + dt.Millisecond.ToString("000");
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace CMS.Util
         public static string MD5Hash(string inputString)
         {
 			MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
-            byte[] result = md5.ComputeHash(ASCIIEncoding.ASCII.GetBytes(inputString));
+            byte[] result = md5.ComputeHash(Encoding.UTF8.GetBytes(inputString));
             
             StringBuilder sb = new StringBuilder();
 			for (int i = 0; i < result.Length; i++)

@@ -92,7 +92,7 @@ namespace CMS.Util
             // The resized copy goes in a sibling folder named after the target size, e.g.
             // /img/200x150/a.jpg.
             string subFolder = width.ToString() + "x" + height.ToString();
-            if (src.StartsWith("http://"))
+            if (src.StartsWith("http://") || src.StartsWith("https://"))
                 return "";
             if (src.StartsWith("~"))
                 src = p.ResolveUrl(src);
@@ -130,7 +130,7 @@ namespace CMS.Util
         {
             string test = "";
             string subFolder = width.ToString() + "x" + height.ToString();
-            if (src.StartsWith("http://"))
+            if (src.StartsWith("http://") || src.StartsWith("https://"))
                 return "";
             if (src.StartsWith("~"))
                 src = VirtualPathUtility.ToAbsolute(src); 
@@ -177,8 +177,7 @@ namespace CMS.Util
             else
             {
                 // When no cached thumbnail exists, the URL points to the generating page instead.
-                // The file name is appended without URL encoding.
-                return FileHelper.ResolveUrl("~/admin/utils/browser/thumb.aspx") + "?filename=" + filename;
+                return FileHelper.ResolveUrl("~/admin/utils/browser/thumb.aspx") + "?filename=" + HttpUtility.UrlEncode(filename);
                 
             }
         }
@@ -219,10 +218,10 @@ namespace CMS.Util
             // The literal "OutputStream" is a reserved value that sends the image to the current
             // response instead of a file path.
             if (sParSaveLocation == "OutputStream")
-                imgParPhoto.GetThumbnailImage(imgParPhoto.Width, imgParPhoto.Height, null, new IntPtr()).Save(HttpContext.Current.Response.OutputStream, System.Drawing.Imaging.ImageFormat.Jpeg);
+                imgParPhoto.Save(HttpContext.Current.Response.OutputStream, System.Drawing.Imaging.ImageFormat.Jpeg);
             else
             {
-                imgParPhoto.GetThumbnailImage(imgParPhoto.Width, imgParPhoto.Height, null, new IntPtr());
+                imgParPhoto.GetThumbnailImage(imgParPhoto.Width, imgParPhoto.Height, null, new IntPtr()).Dispose();
 
                 imgParPhoto.Save(sParSaveLocation, System.Drawing.Imaging.ImageFormat.Jpeg);
             }
@@ -282,13 +281,11 @@ namespace CMS.Util
 
             myEncoderParameters.Param[0] = myEncoderParameter;
 
-            // The response branch encodes a full-size thumbnail copy of the image, which is not
-            // disposed, and not the image itself.
             if (sParSaveLocation == "OutputStream")
-                imgParPhoto.GetThumbnailImage(imgParPhoto.Width, imgParPhoto.Height, null, new IntPtr()).Save(HttpContext.Current.Response.OutputStream, myImageCodecInfo, myEncoderParameters);
+                imgParPhoto.Save(HttpContext.Current.Response.OutputStream, myImageCodecInfo, myEncoderParameters);
             else
             {
-                imgParPhoto.GetThumbnailImage(imgParPhoto.Width, imgParPhoto.Height, null, new IntPtr());
+                imgParPhoto.GetThumbnailImage(imgParPhoto.Width, imgParPhoto.Height, null, new IntPtr()).Dispose();
 
                 imgParPhoto.Save(sParSaveLocation, myImageCodecInfo, myEncoderParameters);
             }

@@ -101,6 +101,11 @@ namespace CMS.Util
                 Logger.PublishException(ex);
                 return false;
             }
+            finally
+            {
+                myMessage.Dispose();
+                smotpClient.Dispose();
+            }
         }
 
         public static bool isEmail(string inputEmail)

@@ -63,7 +63,7 @@ namespace CMS.Util
         }
         public static string ForUI(string s)
         {
-            return HttpUtility.HtmlDecode(s.Replace("''", "'"));
+            return HttpUtility.HtmlDecode(s).Replace("''", "'");
         }
         public static string ForUI(int i)
         {

@@ -92,7 +92,8 @@ namespace CMS.Util
         public static CMS.StructureCollection getFirstChildren(string structureName)
         {
             CMS.Structure s = All.Find(CMS.StructureColumns.Name, structureName);
-            // An unknown name makes s null and this line throws.
+            if (s == null)
+                return new StructureCollection();
             return All.FindAll(CMS.StructureColumns.ParentId, s.Id);
         }
         
@@ -612,9 +613,11 @@ namespace CMS.Util
         /// <param name="byCurrentUser">if true nodes under current user's start node will be shown</param>
         public static void Bind(ref Telerik.WebControls.RadTreeView rtv, bool byCurrentUser)
         {
-            // This is the shared cached collection itself. The ForUI loop below modifies the names
-            // on it, so every later Bind encodes them again.
-            CMS.StructureCollection scoll = All;
+            // A copy of the shared cached collection, so sorting it leaves the cache as it is. The
+            // nodes themselves are shared, so ForUI goes to the bound rows, not to their names.
+            CMS.StructureCollection scoll = new StructureCollection();
+            foreach (CMS.Structure s in All)
+                scoll.Add(s);
 
             CMS.Structure root = new Structure();
 
@@ -637,10 +640,11 @@ namespace CMS.Util
 
             scoll.Sort(CMS.StructureColumns.Rank, ListSortDirection.Ascending);
 
-            foreach (CMS.Structure s in scoll)
-                s.Name = CMS.Util.Prepare.ForUI(s.Name);
+            System.Data.DataTable dt = CMS.Util.DataTableHelper.Convert(scoll, root.ParentId);
+            foreach (System.Data.DataRow row in dt.Rows)
+                row[CMS.Util.DataTableHelper.CONST_TEXT] = CMS.Util.Prepare.ForUI(row[CMS.Util.DataTableHelper.CONST_TEXT].ToString());
 
-            rtv.DataSource = CMS.Util.DataTableHelper.Convert(scoll, root.ParentId);
+            rtv.DataSource = dt;
             rtv.DataFieldID = CMS.Util.DataTableHelper.CONST_ID;
             rtv.DataFieldParentID = CMS.Util.DataTableHelper.CONST_PARENT_ID;
             rtv.DataTextField = CMS.Util.DataTableHelper.CONST_TEXT;

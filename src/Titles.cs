@@ -43,14 +43,14 @@ namespace CMS.Util
             //postoji li prevoditelj za korisnika?
             if (byCurrentUser)
             {
-                if (HttpContext.Current.Session["CACHE_KEY"] == null)
+                if (HttpContext.Current.Session["CACHE_KEY"] == null || HttpContext.Current.Cache[(string)HttpContext.Current.Session["CACHE_KEY"]] == null)
                 {
                     //dohvacanje prevoditelja
                     string userTranslationFile = UsersHelper.getCurrentUserTranslationFile();
                     if (userTranslationFile != "")
                     {
 						if (userTranslationFile.StartsWith("~"))
-							userTranslationFile = (HttpContext.Current.Request.ApplicationPath + userTranslationFile.Substring(1)).Replace("//", "/");
+							userTranslationFile = FileHelper.PhysicalFile(userTranslationFile);
 
                         if (File.Exists(userTranslationFile))
                         {

@@ -7,7 +7,7 @@ namespace CMS.Util
 {
 	public class WebsiteSettings
 	{
-		private static volatile WebsiteSettings settings;
+		private static Hashtable settingsByHost = new Hashtable();
         private static object syncRoot = new Object();
 		public bool UrlRewriting
 		{
@@ -121,12 +121,14 @@ namespace CMS.Util
 		public static WebsiteSettings Settings
 		{
 			get {
+				WebsiteSettings settings = (WebsiteSettings)settingsByHost[HttpContext.Current.Request.Url.Host];
 				if (settings == null || CacheExpired)
 				{
                     lock (syncRoot)
                     {
+                        settings = (WebsiteSettings)settingsByHost[HttpContext.Current.Request.Url.Host];
                         if (settings == null || CacheExpired)
-                            settings = new WebsiteSettings();
+                            settingsByHost[HttpContext.Current.Request.Url.Host] = settings = new WebsiteSettings();
                     }
 				}
 				return settings;
@@ -137,7 +139,7 @@ namespace CMS.Util
         {
             get
             {
-                if (HttpContext.Current.Cache[CACHE_KEY] == null)
+                if (HttpContext.Current.Cache[CACHE_KEY + HttpContext.Current.Request.Url.Host] == null)
                     return true;
                 return false;
             }
@@ -257,7 +259,7 @@ namespace CMS.Util
 			{
 				Logger.PublishException(ex);
 			}
-			HttpContext.Current.Cache.Insert(CACHE_KEY, true, new System.Web.Caching.CacheDependency(settingsXMLDocument));
+			HttpContext.Current.Cache.Insert(CACHE_KEY + HttpContext.Current.Request.Url.Host, true, new System.Web.Caching.CacheDependency(settingsXMLDocument));
 		}
 	}
 }

@@ -10,6 +10,13 @@ namespace CMS.Util.Tests
     /// <summary>Jobs 7 and 8: translations, settings and configuration.</summary>
     public class ConfigurationTests
     {
+        /// <summary>A request of the same site under a host that no website names.</summary>
+        private class OtherHost : System.Web.Hosting.SimpleWorkerRequest
+        {
+            public OtherHost() : base("Test.aspx", "", TextWriter.Null) { }
+            public override string GetServerName() { return "other.example"; }
+        }
+
         [Fact]
         public void Translations()
         {
@@ -33,12 +40,21 @@ namespace CMS.Util.Tests
                 }
 
                 string userFile = p.Server.MapPath("~/App_Data/user-titles.xml");
-                File.WriteAllText(userFile, "<titles><item key=\"CMS:Pages\" value=\"Stranice\" /></titles>");
-                Site.Sql("UPDATE [User] SET CMSTranslations = '" + userFile + "' WHERE Id = 2");
+                File.WriteAllText(userFile, "<titles><item key=\"CMS:Pages\" value=\"Stranice\" /><item key=\"Welcome\" value=\"Dobrodosli\" /></titles>");
+                Site.Sql("UPDATE [User] SET CMSTranslations = '~/App_Data/missing.xml' WHERE Id = 2");
                 try
                 {
                     Site.LogIn("2");
+                    Assert.Equal("Pages", Titles.getTitle("CMS:Pages"));
+                    Assert.Equal("Welcome to the example site", TitlesWeb.getTitle("Welcome", true));
+                    p.Session.Clear();
+                    Site.Sql("UPDATE [User] SET CMSTranslations = '~/App_Data/user-titles.xml' WHERE Id = 2");
                     Assert.Equal("Stranice", Titles.getTitle("CMS:Pages"));
+                    Assert.Equal("Dobrodosli", TitlesWeb.getTitle("Welcome", true));
+                    File.WriteAllText(userFile, File.ReadAllText(userFile).Replace("Stranice", "Sve stranice"));
+                    for (int i = 0; i < 50 && Titles.getTitle("CMS:Pages") != "Sve stranice"; i++)
+                        Thread.Sleep(100);
+                    Assert.Equal("Sve stranice", Titles.getTitle("CMS:Pages"));
                 }
                 finally
                 {
@@ -75,11 +91,22 @@ namespace CMS.Util.Tests
                 Assert.Equal(1, Configuration.Settings.LanguageId);
                 Assert.False(Configuration.Settings.UrlRewriting);
                 Assert.Equal("/upload/", WebsiteSettings.Settings.UploadedImagePath);
+                HttpContext page = HttpContext.Current;
+                HttpContext.Current = new HttpContext(new OtherHost());
+                try
+                {
+                    Assert.Equal("", Configuration.Settings.WebsiteName);
+                }
+                finally
+                {
+                    HttpContext.Current = page;
+                }
+                Assert.Equal("Example site", Configuration.Settings.WebsiteName);
                 Assert.Equal("/img/a.gif", Configuration.resolveUrl("~/img/a.gif"));
                 Assert.Equal("/img/a.gif", Configuration.resolveUrl("~/img/a.gif", HttpContext.Current));
                 Assert.Equal("a.gif", Configuration.resolveUrl("a.gif"));
-                Assert.StartsWith("http://127.0.0.1/", Configuration.resolveUrlAdvanced("img/a.gif"));
-                Assert.EndsWith("/img/a.gif", Configuration.resolveUrlAdvanced("img/a.gif"));
+                Assert.Equal("http://127.0.0.1/img/a.gif", Configuration.resolveUrlAdvanced("img/a.gif"));
+                Assert.Equal("http://127.0.0.1/img/a.gif", Configuration.resolveUrlAdvanced("~/img/a.gif"));
                 WebConfig dal = new WebConfig("CMS/DAL");
                 WebConfig cms = new WebConfig("CMS/Postavke");
                 Assert.Equal("sqlclient", dal["clientType"]);

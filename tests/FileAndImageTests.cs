@@ -107,6 +107,8 @@ namespace CMS.Util.Tests
                 Assert.Equal(new Size(100, 100), SizeOf(p.Server.MapPath("~/img/100x100/a.jpg")));
                 Assert.Equal("<img src=\"/img/60x40/a.jpg\" alt=\"\" />", ImageHelper.renderTagResized("~/img/a.jpg", -1, 60, 40));
                 Assert.Equal(new Size(60, 40), SizeOf(p.Server.MapPath("~/img/60x40/a.jpg")));
+                Assert.Equal("", ImageHelper.renderTagResized("https://cdn.example/a.jpg", 0, p, 100, 100));
+                Assert.Equal("", ImageHelper.renderTagResized("https://cdn.example/a.jpg", 0, 100, 100));
             });
         }
     }

@@ -38,11 +38,12 @@ namespace CMS.Util.Tests
             {
                 CMSContainer container = new CMSContainer();
                 p.Controls.Add(container);
-                container.addCMSModule("~/Missing.ascx", "a=b");
+                container.addCMSModule("~/Missing.ascx", "a=<b>");
                 Assert.Throws<IndexOutOfRangeException>(() => container.addCMSModule("~/Module.ascx", "broken"));
                 Assert.False(container.HasContent);
+                Assert.Contains("/Missing.ascx", File.ReadAllText(p.Server.MapPath("~/exceptions.log")));
             });
-            Assert.Contains("<b>ERROR IN MODULE</b>:<br/>Value: ~/Missing.ascx<br/>Params: a=b", html);
+            Assert.Contains("<b>ERROR IN MODULE</b>:<br/>Value: ~/Missing.ascx<br/>Params: a=&lt;b&gt;<br/>Exception: System.Web.HttpException</div>", html);
             Assert.DoesNotContain("cms-wrapper", html);
         }
 
@@ -58,7 +59,7 @@ namespace CMS.Util.Tests
                 Assert.Equal("<img src=\"/img/t/a.jpg\" width=\"20\" height=\"10\" border=\"1\" alt=\"\" />", ImageHelper.renderTag("~/img/a.jpg", "t", 1, p, 20, 10));
                 Assert.Equal("<img src=\"/img/a.jpg\" border=\"0\" alt=\"\" />", ImageHelper.renderTag("~/img/a.jpg", "", 0, p));
                 Assert.Equal("<img src=\"/img/t/a.jpg\" alt=\"\" />", ImageHelper.renderTag("~/img/a.jpg", "t", -1));
-                Assert.Equal("/admin/utils/browser/thumb.aspx?filename=/img/a.jpg", ImageHelper.imageThumb("~/img/a.jpg", 100, 80));
+                Assert.Equal("/admin/utils/browser/thumb.aspx?filename=%2fimg%2fa.jpg", ImageHelper.imageThumb("~/img/a.jpg", 100, 80));
                 string thumb = Encryption.MD5Hash("/img/a.jpg") + "x100x80.jpg";
                 File.WriteAllText(Path.Combine(FileHelper.PhysicalDirectory("~/images/TEMP"), thumb), "");
                 Assert.Equal("/images/TEMP/" + thumb, ImageHelper.imageThumb("~/img/a.jpg", 100, 80));

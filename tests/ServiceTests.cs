@@ -27,6 +27,22 @@ namespace CMS.Util.Tests
                 Log[] logs = LogRepository.Current.Search("Type='TEST'", "Id").Cast<Log>().ToArray();
                 Assert.Equal(new[] { "1 direct", "2 current user" }, logs.Select(l => l.UserId + " " + l.Message));
                 Assert.InRange(logs[0].DateTime, DateTime.Now.AddMinutes(-1), DateTime.Now);
+                // Settings that don't parse are logged while they load, and the message itself
+                // reads the settings: however that ends, the log must not stay open.
+                string settings = p.Server.MapPath("~/App_Data/websites.xml");
+                string xml = File.ReadAllText(settings);
+                File.WriteAllText(settings, "<websites>");
+                HttpContext.Current.Cache.Remove("Zalnodor:WebsiteSettings:Cache127.0.0.1");
+                try
+                {
+                    Assert.NotNull(Configuration.Settings.WebsiteName);
+                }
+                catch (IOException) { }
+                finally
+                {
+                    File.WriteAllText(settings, xml);
+                    HttpContext.Current.Cache.Remove("Zalnodor:WebsiteSettings:Cache127.0.0.1");
+                }
                 Logger.PublishException(new InvalidOperationException("boom"));
                 Assert.Contains("Example site \r\nMessage: boom", File.ReadAllText(p.Server.MapPath("~/exceptions.log")));
                 Logger.simpleLog("hello");

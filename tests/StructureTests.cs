@@ -33,6 +33,7 @@ namespace CMS.Util.Tests
                 Assert.Equal(2, StructureHelper.getDepth(3));
                 Assert.Equal(new[] { 2, 4, 5, 6, 7, 8 }, Ids(StructureHelper.getFirstChildren(1)));
                 Assert.Equal(new[] { 3 }, Ids(StructureHelper.getFirstChildren("Home")));
+                Assert.Empty(StructureHelper.getFirstChildren("Nowhere"));
                 Assert.Equal(new[] { 2, 4, 5, 6, 7, 8, 3 }, Ids(StructureHelper.getChildren("Main")));
                 Assert.Equal(new[] { 3 }, Ids(StructureHelper.getChildren(2)));
                 Assert.Equal(new[] { 2, 3 }, Ids(StructureHelper.getNodeAndChildren("Home")).OrderBy(i => i));
@@ -134,7 +135,7 @@ namespace CMS.Util.Tests
         {
             string file = HttpContext.Current.Server.MapPath("~/App_Data/websites.xml");
             File.WriteAllText(file, File.ReadAllText(file).Replace("\"UrlRewriting\" value=\"" + from, "\"UrlRewriting\" value=\"" + to));
-            HttpContext.Current.Cache.Remove("Zalnodor:WebsiteSettings:Cache");
+            HttpContext.Current.Cache.Remove("Zalnodor:WebsiteSettings:Cache" + HttpContext.Current.Request.Url.Host);
         }
 
         [Fact]
@@ -148,10 +149,21 @@ namespace CMS.Util.Tests
                 Assert.Equal(8, pages.Items.Count);
 
                 RadTreeView tree = new RadTreeView();
-                StructureHelper.Bind(ref tree, false);
+                Site.Sql("UPDATE [Structure] SET Name = 'R&amp;D' WHERE Id = 8");
+                StructureHelper.reloadStructure();
+                try
+                {
+                    StructureHelper.Bind(ref tree, false);
+                    Assert.Equal("R&amp;D", StructureHelper.getById(8).Name);
+                }
+                finally
+                {
+                    Site.Sql("UPDATE [Structure] SET Name = 'Hidden' WHERE Id = 8");
+                    StructureHelper.reloadStructure();
+                }
                 RadTreeNode main = Assert.Single(tree.Nodes);
                 Assert.Equal("id: 1", main.ToolTip);
-                Assert.Equal(new[] { "Home", "About us", "Start", "Partner", "Members", "Hidden" }, main.Nodes.Select(n => n.Text));
+                Assert.Equal(new[] { "Home", "About us", "Start", "Partner", "Members", "R&D" }, main.Nodes.Select(n => n.Text));
                 Assert.Equal("Latest News", Assert.Single(main.Nodes[0].Nodes).Text);
                 Assert.Equal(new[] { "page_blue_text.gif", "page_white_redirect.gif", "page_blue_text_protected.gif", "page_white_text.gif" }, new[] { 0, 2, 4, 5 }.Select(i => main.Nodes[i].Image));
                 Site.LogIn("2");

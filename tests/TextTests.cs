@@ -18,14 +18,16 @@ namespace CMS.Util.Tests
             Assert.Equal("", StringHelper.PrefixSuffix("[", "", "]"));
             Assert.Equal("a&#39;&#39;b &lt;i&gt;", Prepare.ForDb(" a'b <i> "));
             Assert.Equal("a'b & c", Prepare.ForUI("a''b &amp; c"));
+            Assert.Equal("a'b <i>", Prepare.ForUI(Prepare.ForDb(" a'b <i> ")));
             Assert.Equal(new[] { 12, 0, 0 }, new[] { Prepare.ForDb_int("12"), Prepare.ForDb_int("x"), Prepare.ForDb_int((string)null) });
             Assert.Equal("my_file.jpg", Prepare.FilenameForDisk("/tmp/x/my file.jpg"));
             Assert.Equal(DateTime.MinValue, Prepare.ForDb_Date("never"));
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Encryption.MD5Hash("abc"));
+            Assert.NotEqual(Encryption.MD5Hash("č"), Encryption.MD5Hash("ć"));
             Assert.Equal("čšž", Encryption.Base64Decode(Encryption.Base64Encode("čšž")));
 
             DateTime date = new DateTime(2024, 3, 7, 9, 5, 3, 42);
-            Assert.Equal("3/7/2024 9:5:3.42", DateTimeHelper.sqlDateTimeFormat(date));
+            Assert.Equal("3/7/2024 9:5:3.042", DateTimeHelper.sqlDateTimeFormat(date));
             Assert.Equal("7-3-2024", DateTimeHelper.myDateFormat(date));
             Assert.Equal(date.Date, DateTimeHelper.fromMyFormat("7-3-2024"));
             Assert.Equal(date.Date, DateTimeHelper.fromMyFormatY_M_D("2024-3-7"));
@@ -41,6 +43,7 @@ namespace CMS.Util.Tests
             byte[] compressed = ViewStateCompressor.Compress(state);
             Assert.True(compressed.Length < 100);
             Assert.Equal(state, ViewStateCompressor.Inflate(compressed));
+            Assert.Equal("outside", new SessionHelper().Get<string>("key", () => "outside"));
 
             Site.Run(p =>
             {
@@ -54,6 +57,7 @@ namespace CMS.Util.Tests
                 CacheHelper cache = new CacheHelper();
                 Assert.Equal("first", cache.Get<string>("text-test", () => "first"));
                 Assert.Equal("first", cache.Get<string>("text-test", () => "second"));
+                Assert.Null(cache.Get<string>("null-test", () => null));
             });
         }
 

@@ -10,15 +10,21 @@ namespace CMS
         public static void PublishException(Exception ex)
         {
             StreamWriter sw = new StreamWriter(HttpContext.Current.Server.MapPath(Util.Configuration.resolveUrl(Util.Configuration.EXCEPTION_LOG)), true, Encoding.UTF8);
-            sw.Write("\r\n\r\n---------------------------\r\n" + 
-                        DateTime.Now.ToLongDateString() + " " + DateTime.Now.ToLongTimeString() + " " + Util.Configuration.Settings.WebsiteName +
-                        " \r\nMessage: " + ex.Message +
-                        "\r\nSource: " + ex.Source +
-                        "\r\nForm: " + HttpContext.Current.Request.Form.ToString() +
-                        "\r\nQueryString: " + HttpContext.Current.Request.QueryString.ToString() +
-                        "\r\nTargetSite: " + ex.TargetSite +
-                        "\r\nStackTrace: " + ex.StackTrace);
+            try
+            {
+                sw.Write("\r\n\r\n---------------------------\r\n" + 
+                            DateTime.Now.ToLongDateString() + " " + DateTime.Now.ToLongTimeString() + " " + Util.Configuration.Settings.WebsiteName +
+                            " \r\nMessage: " + ex.Message +
+                            "\r\nSource: " + ex.Source +
+                            "\r\nForm: " + HttpContext.Current.Request.Form.ToString() +
+                            "\r\nQueryString: " + HttpContext.Current.Request.QueryString.ToString() +
+                            "\r\nTargetSite: " + ex.TargetSite +
+                            "\r\nStackTrace: " + ex.StackTrace);
+            }
+            finally
+            {
                 sw.Close();
+            }
         }
         public static void Log(int UserId, string Type, string Message)
         {

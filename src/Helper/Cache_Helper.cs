@@ -24,8 +24,9 @@ namespace CMS.Util.Helper
             else
             {
                 result = createDefault();
-                // When there is no current request, Session is null and this assignment throws.
-                Session[key] = result;
+                // Without a current request or session state there is nowhere to remember it.
+                if (Session != null)
+                    Session[key] = result;
             }
             return result;
         }
@@ -66,7 +67,8 @@ namespace CMS.Util.Helper
                 result = createDefault();
                 // Indexer insert with no expiry or dependency set here. Two concurrent misses can
                 // both call createDefault, and the last write wins.
-                System.Web.HttpRuntime.Cache[key] = result;
+                if (result != null)
+                    System.Web.HttpRuntime.Cache[key] = result;
             }
             return result;
         }
