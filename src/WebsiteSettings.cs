@@ -121,14 +121,15 @@ namespace CMS.Util
 		public static WebsiteSettings Settings
 		{
 			get {
-				WebsiteSettings settings = (WebsiteSettings)settingsByHost[HttpContext.Current.Request.Url.Host];
+				string host = HttpContext.Current.Request.Url.Host;
+				WebsiteSettings settings = (WebsiteSettings)settingsByHost[host];
 				if (settings == null || CacheExpired)
 				{
                     lock (syncRoot)
                     {
-                        settings = (WebsiteSettings)settingsByHost[HttpContext.Current.Request.Url.Host];
+                        settings = (WebsiteSettings)settingsByHost[host];
                         if (settings == null || CacheExpired)
-                            settingsByHost[HttpContext.Current.Request.Url.Host] = settings = new WebsiteSettings();
+                            settingsByHost[host] = settings = new WebsiteSettings();
                     }
 				}
 				return settings;
