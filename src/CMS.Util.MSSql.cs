@@ -352,13 +352,13 @@ namespace CMS.Util {
 
 			if ( CMSHelper.IsAdminInPreviewMode() ) {
 
-				string wrappop_prefix = "cms-wrapper-prefix"+this.UniqueID;
+				string wrapper_prefix = "cms-wrapper-prefix"+this.UniqueID;
 
 				// add wrapper prefix
 				Literal temp = new Literal();
 				// Example rel: "r=3&s=12&c=0&empty=1&t=main&n=main". empty is 1 only when
 				// contentId is 0, and t and n both carry the control ID.
-				temp.Text = @"<div class=""cms-wrapper"" id=""" + wrappop_prefix + @""" rel=""" + String.Format("r={0}&s={1}&c={2}&empty={3}&t={4}&n={5}", 
+				temp.Text = @"<div class=""cms-wrapper"" id=""" + wrapper_prefix + @""" rel=""" + String.Format("r={0}&s={1}&c={2}&empty={3}&t={4}&n={5}", 
 					regionId, structureNodeId, contentId, (( contentId == 0 ) ? "1":"0"), this.ID, this.ID) + @""">";
 				this.Controls.AddAt(0, temp);
 

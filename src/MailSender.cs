@@ -88,11 +88,11 @@ namespace CMS.Util
             // than shown literally.
             myMessage.IsBodyHtml = true;
 
-            SmtpClient smotpClient = new SmtpClient(System.Configuration.ConfigurationManager.AppSettings["MailServer"]);
+            SmtpClient smtpClient = new SmtpClient(System.Configuration.ConfigurationManager.AppSettings["MailServer"]);
 
             try
             {
-                smotpClient.Send(myMessage);
+                smtpClient.Send(myMessage);
 
                 return true;
             }
@@ -104,7 +104,7 @@ namespace CMS.Util
             finally
             {
                 myMessage.Dispose();
-                smotpClient.Dispose();
+                smtpClient.Dispose();
             }
         }
 
