@@ -733,10 +733,8 @@ namespace CMS.Util {
 			WebConfig wcCMS = new WebConfig("CMS/Postavke");
 
 			string connDbFormat = wcCMS["CMS:connStr"];
-			string connDb = wcCMS["CMS:dbFile"];
-			string tempXmlFile = wcCMS["CMS:TitlesXMLFile"];
 
-			_TitlesXMLDocument = tempXmlFile;
+			_TitlesXMLDocument = wcCMS["CMS:TitlesXMLFile"];
 			_WebTitlesFile =  wcCMS["CMS:WebTitlesFile"];
 
 			// modules

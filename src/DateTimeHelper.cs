@@ -53,10 +53,7 @@ namespace CMS.Util
                 fourthIsFirst = true;
 
             //Calculate the week
-            int modifiedWeek = (int)Math.Ceiling((double)((double)(day - (double)firstWeek)) / 7);
-
-            //Assign to weeknum
-            weekNum = modifiedWeek;
+            weekNum = (int)Math.Ceiling((day - (double)firstWeek) / 7);
 
             // When week one holds at least four days of this year, those leading days count as
             // week 1, so every result shifts up by one.

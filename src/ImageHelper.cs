@@ -31,11 +31,10 @@ namespace CMS.Util
         public static string getFilePath(string imagePath, string subFolder, Page p)
         {
             string path = imagePath;
-            string subFOlder_ = subFolder;
             if (path.StartsWith("~"))
                 path = p.ResolveUrl(path);
-            if (subFOlder_ != "" && path.IndexOf("/") > -1)
-                path = path.Substring(0, path.LastIndexOf('/')) + "/" + subFOlder_ + path.Substring(path.LastIndexOf('/'));
+            if (subFolder != "" && path.IndexOf("/") > -1)
+                path = path.Substring(0, path.LastIndexOf('/')) + "/" + subFolder + path.Substring(path.LastIndexOf('/'));
             return path;
         }
 
@@ -52,9 +51,8 @@ namespace CMS.Util
         {
             if (src.StartsWith("~"))
                 src = p.ResolveUrl(src);
-            string subFOlder_ = subFolder;
-            if (subFOlder_ != "" && src.IndexOf("/") > -1)
-                src = src.Substring(0, src.LastIndexOf('/')) + "/" + subFOlder_ + src.Substring(src.LastIndexOf('/'));
+            if (subFolder != "" && src.IndexOf("/") > -1)
+                src = src.Substring(0, src.LastIndexOf('/')) + "/" + subFolder + src.Substring(src.LastIndexOf('/'));
 
             string dims = "";
             // Only positive sizes are written, so 0 leaves the browser to use the image's own
@@ -77,9 +75,8 @@ namespace CMS.Util
             // Resolves "~" without a Page, so it needs a current HTTP request.
             if (src.StartsWith("~"))
                 src = VirtualPathUtility.ToAbsolute(src);
-            string subFOlder_ = subFolder;
-            if (subFOlder_ != "" && src.IndexOf("/") > -1)
-                src = src.Substring(0, src.LastIndexOf('/')) + "/" + subFOlder_ + src.Substring(src.LastIndexOf('/'));
+            if (subFolder != "" && src.IndexOf("/") > -1)
+                src = src.Substring(0, src.LastIndexOf('/')) + "/" + subFolder + src.Substring(src.LastIndexOf('/'));
             if (border >= 0)
                 return string.Format("<img src=\"{0}\" border=\"{1}\" alt=\"\" />", src, border);
             else
@@ -99,9 +96,8 @@ namespace CMS.Util
             // Keeps the original path, which is the source for the copy when the resized file does
             // not exist yet.
             test = src;
-            string subFOlder_ = subFolder;
-            if (subFOlder_ != "" && src.IndexOf("/") > -1)
-                src = src.Substring(0, src.LastIndexOf('/')) + "/" + subFOlder_ + src.Substring(src.LastIndexOf('/'));
+            if (subFolder != "" && src.IndexOf("/") > -1)
+                src = src.Substring(0, src.LastIndexOf('/')) + "/" + subFolder + src.Substring(src.LastIndexOf('/'));
             // The resize runs only once per size: an existing copy is reused and never refreshed
             // when the original changes. If the original is missing, the tag still points at the
             // path that does not exist.
@@ -135,9 +131,8 @@ namespace CMS.Util
             if (src.StartsWith("~"))
                 src = VirtualPathUtility.ToAbsolute(src); 
             test = src;
-            string subFOlder_ = subFolder;
-            if (subFOlder_ != "" && src.IndexOf("/") > -1)
-                src = src.Substring(0, src.LastIndexOf('/')) + "/" + subFOlder_ + src.Substring(src.LastIndexOf('/'));
+            if (subFolder != "" && src.IndexOf("/") > -1)
+                src = src.Substring(0, src.LastIndexOf('/')) + "/" + subFolder + src.Substring(src.LastIndexOf('/'));
             if (!System.IO.File.Exists(HttpContext.Current.Server.MapPath(src)))
                 if (System.IO.File.Exists(HttpContext.Current.Server.MapPath(test)))
                 {

@@ -18,7 +18,6 @@ namespace CMS.Util
         public static System.Drawing.Image GetThumb(System.Drawing.Image _in, int _width, int _height)
         {
             int sWidth, sHeight;
-            IntPtr imgPtr = new IntPtr();
             if ((double)_in.Width / (double)_in.Height > (double)_width / (double)_height)
             {
                 sWidth = _in.Width > _width ? _width : _in.Width;
@@ -30,16 +29,11 @@ namespace CMS.Util
                 sWidth = Convert.ToInt32((double)(_in.Width * sHeight) / (double)_in.Height);
             }
 
-            System.Drawing.Image.GetThumbnailImageAbort dummyCallBack = 
-				null;
-
-			
-
             return _in.GetThumbnailImage(
 				sWidth, 
 				sHeight, 
-				dummyCallBack, 
-				imgPtr);
+				null, 
+				IntPtr.Zero);
         }
 
         ///<summary>

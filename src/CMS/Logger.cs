@@ -33,7 +33,6 @@ namespace CMS
                 newLog.DateTime = DateTime.Now;
                 newLog.Message = Message;
                 newLog.Type = Type;
-                newLog.UserId = UserId;
 
             DAL.Factories.LogRepository.Current.Insert(newLog);
         }
