@@ -32,7 +32,7 @@ namespace CMS.Util
 
             if (HttpContext.Current.Request.ApplicationPath != "/")
                 file_folder = HttpContext.Current.Request.ApplicationPath + file_folder;
-                file_folder = file_folder.Replace("//", "/");
+            file_folder = file_folder.Replace("//", "/");
             file_folder = HttpContext.Current.Server.MapPath(file_folder);
 
             if (!Directory.Exists(file_folder))
