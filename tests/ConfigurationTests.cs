@@ -7,7 +7,7 @@ using Xunit;
 
 namespace CMS.Util.Tests
 {
-    /// <summary>Jobs 7 and 8: translations, settings and configuration.</summary>
+    /// <summary>Translations, settings and configuration.</summary>
     public class ConfigurationTests
     {
         /// <summary>A request of the same site under a host that no website names.</summary>

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace CMS.Util.Tests
 {
-    /// <summary>Jobs 13 and 14: files and URLs, and image resizing.</summary>
+    /// <summary>Files and URLs, and image resizing.</summary>
     public class FileAndImageTests
     {
         private static string Jpeg(string path, int width, int height)

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CMS.Util.Tests
 {
-    /// <summary>Jobs 9, 15 and 16: the page content container, image tags and form helpers.</summary>
+    /// <summary>The page content container, image tags and form helpers.</summary>
     public class PageTests
     {
         [Fact]

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CMS.Util.Tests
 {
-    /// <summary>Jobs 10 to 12: logging, mail and uploads.</summary>
+    /// <summary>Logging, mail and uploads.</summary>
     public class ServiceTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CMS.Util.Tests
 {
-    /// <summary>Jobs 1 to 3: the structure tree, menus and URLs, and the admin controls.</summary>
+    /// <summary>The structure tree, menus and URLs, and the admin controls.</summary>
     public class StructureTests
     {
         private static int[] Ids(StructureCollection coll)

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace CMS.Util.Tests
 {
-    /// <summary>Job 17: text, dates and data.</summary>
+    /// <summary>Text, dates and data.</summary>
     public class TextTests
     {
         [Fact]

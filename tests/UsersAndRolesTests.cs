@@ -5,7 +5,7 @@ using Xunit;
 
 namespace CMS.Util.Tests
 {
-    /// <summary>Jobs 4 to 6: the CMS admin menu, roles and modules, and users.</summary>
+    /// <summary>The CMS admin menu, roles and modules, and users.</summary>
     public class UsersAndRolesTests
     {
         [Fact]
